@@ -38,7 +38,7 @@ namespace Welririx.Billing
         /// Shared across loop passes in LoadBillRunSchedule, so it is reset to defaults before each
         /// schedule's condition is deserialized into it.
         /// </summary>
-        private BillRunTaskCondition _billRunConfig = default(BillRunTaskCondition);
+        private BillRunTaskCondition _billRunConfig = new BillRunTaskCondition();
 
         private const string BILLRUNSCHEDULE_MODIFY_APPLET = "Welririx.Billing.BillRunScheduleModifyApplet";
         /// <summary>

@@ -8,7 +8,6 @@ using Welririx.MeterManagement.Water;
 using Welririx.Core.AccessControl;
 using Welririx.Core.BatchProcessing;
 using Welririx.Core.Business;
-using Welririx.Resources;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;

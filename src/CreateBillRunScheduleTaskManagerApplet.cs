@@ -8,16 +8,11 @@ using System.Xml.Serialization;
 using Welririx.Core;
 using Welririx.Core.BatchProcessing;
 using Welririx.Core.Business;
-using Welririx.Core.SessionManaging;
-using Welririx.Core.StringProcessing;
-using Welririx.Core.Web;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Userfields.Welririx.UI.Web.Controls;
 using Welririx.Core.AccessControl;
 using Welririx.MeterManagement.Water;
-using Welririx.Resources;
 
 namespace Welririx.Billing
 {

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace Welririx.Billing.Tests
+{
+    /// <summary>
+    /// Uses the running site as a browser does: follows redirects, keeps the session cookie and
+    /// posts the page's form with what it holds, plus the fields a test changes.
+    /// </summary>
+    public class Browser
+    {
+        private readonly HttpClient m_Client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+
+        public static string Site
+        {
+            get { return Environment.GetEnvironmentVariable("WELRIRIX_SITE") ?? "http://127.0.0.1:8081"; }
+        }
+
+        public string Html { get; private set; }
+        public Uri Url { get; private set; }
+
+        public Browser Open(string p_sPath)
+        {
+            return Read(m_Client.GetAsync(Site + p_sPath).Result);
+        }
+
+        /// <summary>
+        /// Presses the button that names the handler; a null value unticks a check box.
+        /// </summary>
+        public Browser Press(string p_sHandler, params string[] p_arrNameValues)
+        {
+            Dictionary<string, string> lFields = Fields();
+            for (int i = 0; i < p_arrNameValues.Length; i += 2)
+            {
+                string lsName = lFields.Keys.FirstOrDefault(k => k == p_arrNameValues[i] || k.EndsWith("$" + p_arrNameValues[i])) ?? p_arrNameValues[i];
+                lFields[lsName] = p_arrNameValues[i + 1];
+            }
+            lFields["__handler"] = p_sHandler;
+            string lsAction = HttpUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+            FormUrlEncodedContent lContent = new FormUrlEncodedContent(lFields.Where(f => f.Value != null));
+            return Read(m_Client.PostAsync(new Uri(Url, lsAction), lContent).Result);
+        }
+
+        public string Value(string p_sName)
+        {
+            string lsValue;
+            return Fields().TryGetValue(Fields().Keys.FirstOrDefault(k => k == p_sName || k.EndsWith("$" + p_sName)) ?? p_sName, out lsValue) ? lsValue : null;
+        }
+
+        public bool Shows(string p_sName)
+        {
+            return Regex.IsMatch(Html, "name=\"([^\"]*\\$)?" + Regex.Escape(p_sName) + "\"");
+        }
+
+        /// <summary>
+        /// The cells of the rows of the page's grid, header row left out.
+        /// </summary>
+        public List<string[]> Rows()
+        {
+            return Regex.Matches(Html, "<tr><td>(.*?)</tr>").Cast<Match>()
+                .Select(m => Regex.Matches(m.Groups[1].Value, "<td>(.*?)</td>|^(.*?)</td>").Cast<Match>()
+                    .Select(c => HttpUtility.HtmlDecode(c.Groups[1].Value + c.Groups[2].Value)).ToArray()).ToList();
+        }
+
+        private Browser Read(HttpResponseMessage p_Response)
+        {
+            Html = p_Response.Content.ReadAsStringAsync().Result;
+            Url = p_Response.RequestMessage.RequestUri;
+            if (!p_Response.IsSuccessStatusCode)
+            {
+                throw new InvalidOperationException(p_Response.StatusCode + " from " + Url + ": " + Html);
+            }
+            return this;
+        }
+
+        private Dictionary<string, string> Fields()
+        {
+            Dictionary<string, string> lFields = new Dictionary<string, string>();
+            foreach (Match lInput in Regex.Matches(Html, "<input([^>]*)>"))
+            {
+                string lsName = Attribute(lInput.Groups[1].Value, "name");
+                string lsType = Attribute(lInput.Groups[1].Value, "type");
+                bool lbChecked = lInput.Groups[1].Value.Contains("checked");
+                if (lsName != null && !lInput.Groups[1].Value.Contains("disabled") && ((lsType != "checkbox" && lsType != "radio") || lbChecked))
+                {
+                    lFields[lsName] = Attribute(lInput.Groups[1].Value, "value") ?? "";
+                }
+            }
+            foreach (Match lSelect in Regex.Matches(Html, "<select([^>]*)>(.*?)</select>", RegexOptions.Singleline))
+            {
+                Match lOption = Regex.Match(lSelect.Groups[2].Value, "<option([^>]*selected[^>]*)>");
+                lOption = lOption.Success ? lOption : Regex.Match(lSelect.Groups[2].Value, "<option([^>]*)>");
+                if (lOption.Success)
+                {
+                    lFields[Attribute(lSelect.Groups[1].Value, "name")] = Attribute(lOption.Groups[1].Value, "value");
+                }
+            }
+            return lFields;
+        }
+
+        private static string Attribute(string p_sAttributes, string p_sName)
+        {
+            Match lMatch = Regex.Match(p_sAttributes, "\\b" + p_sName + "=\"([^\"]*)\"");
+            return lMatch.Success ? HttpUtility.HtmlDecode(lMatch.Groups[1].Value) : null;
+        }
+    }
+}
