@@ -12,7 +12,7 @@ for i in $(seq 1 180); do
 done
 PACKAGES=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 cd "$ROOT/tests/bin/Debug"
-WELRIRIX_SITE="http://127.0.0.1:$TEST_PORT" mono "$PACKAGES/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+WELRIRIX_SITE="http://127.0.0.1:$TEST_PORT" WELRIRIX_SITE_DATA="${TMPDIR:-/tmp}/welririx-billing-site-$TEST_PORT/App_Data/Welririx.xml" mono "$PACKAGES/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
   Welririx.Billing.Tests.dll -noshadow -xml results.xml | tee console.log
 TOTAL=$(grep -o 'total="[0-9]*"' results.xml | head -1 | grep -o '[0-9]*')
 FAILED=$(grep -o 'failed="[0-9]*"' results.xml | head -1 | grep -o '[0-9]*')

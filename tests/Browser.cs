@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -15,6 +17,29 @@ namespace Welririx.Billing.Tests
     public class Browser
     {
         private readonly HttpClient m_Client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+
+        /// <summary>
+        /// A new session on a site whose data is the seed again.
+        /// </summary>
+        public Browser()
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Welririx.xml"), SiteData, true);
+        }
+
+        private static string SiteData
+        {
+            get { return Environment.GetEnvironmentVariable("WELRIRIX_SITE_DATA") ?? "/tmp/welririx-billing-site-8081/App_Data/Welririx.xml"; }
+        }
+
+        /// <summary>
+        /// The condition XML the site's data holds for the task.
+        /// </summary>
+        public static string Condition(string p_sTaskKey)
+        {
+            DataSet lData = new DataSet();
+            lData.ReadXml(SiteData);
+            return lData.Tables["Task"].Rows.Cast<DataRow>().Single(r => (string)r["TaskKey"] == p_sTaskKey)["Condition"].ToString();
+        }
 
         public static string Site
         {
