@@ -293,7 +293,7 @@ namespace Welririx.Billing
                             {
                                 // The edit box shows the bill type code, but the condition stores
                                 // the BillTypeKey.
-                                m_BillRunTaskCondition.BillType = Converter.CastToInt(gsBillType.SelectedRows[0].Cells["BillTypeKey"].Value);
+                                m_BillRunTaskCondition.BillType = Converter.CastToInt(gsBillType.SelectedRows[0].Cells["BillType.BillTypeKey"].Value);
                                 SaveStateValue(m_SVBILLRUNTASKCONDITION, m_BillRunTaskCondition);
                             }
 

@@ -44,4 +44,21 @@ namespace Welririx.MeterManagement.Water
             return Result.NoDataFound;
         }
     }
+
+    public class RouteCollection : List<IRoute>
+    {
+        /// <summary>
+        /// Loads every route, ordered by its ID.
+        /// </summary>
+        public Result Load()
+        {
+            Clear();
+            foreach (DataRow lRow in DataStore.Load().Tables["Route"].Rows)
+            {
+                Add(new Route { RouteKey = Converter.CastToInt(lRow["RouteKey"]), RouteId = Converter.CastToString(lRow["RouteId"]) });
+            }
+            Sort((a, b) => string.CompareOrdinal(a.RouteId, b.RouteId));
+            return Count == 0 ? Result.NoDataFound : Result.Success;
+        }
+    }
 }

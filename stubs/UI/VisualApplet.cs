@@ -53,6 +53,7 @@ namespace Welririx.UI.Web
         private string m_sNamePrefix = "";
         private VisualApplet m_Parent;
         private EventDelegate m_ParentDelegate;
+        private bool m_bOpened;
 
         protected VisualApplet()
         {
@@ -141,8 +142,17 @@ namespace Welririx.UI.Web
             return SetDefaultValues();
         }
 
+        /// <summary>
+        /// Loads the view the first time its window shows; on a return from a child window it
+        /// shows as it was left.
+        /// </summary>
         internal Result Open()
         {
+            if (m_bOpened)
+            {
+                return Result.Success;
+            }
+            m_bOpened = true;
             return InitialLoad();
         }
 
@@ -353,6 +363,7 @@ namespace Welririx.UI.Web
                         else if (lsName == "enabled") lControl.Enabled = Converter.StringToBoolean(Converter.CastToString(lAttribute.Value));
                         else if (lsName == "required" && lControl is FieldControl) ((FieldControl)lControl).Required = Converter.StringToBoolean(Converter.CastToString(lAttribute.Value));
                         else if (lsName == "text" && lControl is ITextControl) ((ITextControl)lControl).Text = Converter.CastToString(lAttribute.Value);
+                        else if (lsName == "items" && lControl is DropDownBox) ((DropDownBox)lControl).Items.AddRange(((List<DropDownItem>)lAttribute.Value).Except(((DropDownBox)lControl).Items));
                     }
                 }
             }
@@ -375,6 +386,10 @@ namespace Welririx.UI.Web
                 SetAttribute(lField.UniqueID, "Visible", lField.Visible);
                 SetAttribute(lField.UniqueID, "enabled", lField.Enabled);
                 SetAttribute(lField.UniqueID, "Required", lField.Required);
+                if (lField is DropDownBox)
+                {
+                    SetAttribute(lField.UniqueID, "Items", new List<DropDownItem>(((DropDownBox)lField).Items));
+                }
             }
         }
 
