@@ -69,7 +69,7 @@ namespace Welririx.Billing
             const string m_BILLRUNTASKCONDITIONAscx = "CreateBillRunScheduleTaskManager.ascx";
 
             // === Private Declarations ===
-            private BillRunTaskCondition m_BillRunConfig = default(BillRunTaskCondition);
+            private BillRunTaskCondition m_BillRunConfig = new BillRunTaskCondition();
             private bool _showPreviewToRun;
 
             // === Error Codes ===
@@ -215,7 +215,7 @@ namespace Welririx.Billing
 			        StringReader sr = null;
                     // An empty value leaves m_BillRunConfig as it stands, and that object is still
                     // written to state below. An empty config therefore keeps whatever condition
-                    // this instance already held, which may be null.
+                    // this instance already held: the initial values SetDefaultValues gave it.
                     if(value.Length > 0)
                     {
                         sr = new StringReader(value);
@@ -262,6 +262,8 @@ namespace Welririx.Billing
                     {
                         // Add the new component object into the ComponentList
                         base.CompList.Add(objBillRunSchedule, m_BILLRUNSCHEDULE);
+                        // A new task starts from the initial condition, its commit interval from the settings.
+                        objResult += SetBillRunTaskConditionInitialValues();
                     }
                     else
                     {

@@ -26,6 +26,18 @@ namespace Welririx.Billing.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Welririx.xml"), SiteData, true);
         }
 
+        private Browser(bool p_bKeepData)
+        {
+        }
+
+        /// <summary>
+        /// A new session on the site's data as it stands.
+        /// </summary>
+        public static Browser Session()
+        {
+            return new Browser(true);
+        }
+
         private static string SiteData
         {
             get { return Environment.GetEnvironmentVariable("WELRIRIX_SITE_DATA") ?? "/tmp/welririx-billing-site-8081/App_Data/Welririx.xml"; }
@@ -36,9 +48,14 @@ namespace Welririx.Billing.Tests
         /// </summary>
         public static string Condition(string p_sTaskKey)
         {
+            return Table("Task").Rows.Cast<DataRow>().Single(r => (string)r["TaskKey"] == p_sTaskKey)["Condition"].ToString();
+        }
+
+        public static DataTable Table(string p_sTable)
+        {
             DataSet lData = new DataSet();
             lData.ReadXml(SiteData);
-            return lData.Tables["Task"].Rows.Cast<DataRow>().Single(r => (string)r["TaskKey"] == p_sTaskKey)["Condition"].ToString();
+            return lData.Tables[p_sTable];
         }
 
         public static string Site
@@ -62,7 +79,8 @@ namespace Welririx.Billing.Tests
             Dictionary<string, string> lFields = Fields();
             for (int i = 0; i < p_arrNameValues.Length; i += 2)
             {
-                string lsName = lFields.Keys.FirstOrDefault(k => k == p_arrNameValues[i] || k.EndsWith("$" + p_arrNameValues[i])) ?? p_arrNameValues[i];
+                Match lName = Regex.Match(Html, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(p_arrNameValues[i]) + ")\"");
+                string lsName = lName.Success ? lName.Groups[1].Value : p_arrNameValues[i];
                 lFields[lsName] = p_arrNameValues[i + 1];
             }
             lFields["__handler"] = p_sHandler;

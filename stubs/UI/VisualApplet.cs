@@ -44,6 +44,7 @@ namespace Welririx.UI.Web
         private readonly ComponentList m_CompList = new ComponentList();
         internal readonly Dictionary<string, object> ControlValues = new Dictionary<string, object>();
         internal readonly Dictionary<string, Dictionary<string, object>> Attributes = new Dictionary<string, Dictionary<string, object>>();
+        private readonly Dictionary<string, Dictionary<string, object>> m_Shown = new Dictionary<string, Dictionary<string, object>>();
         internal readonly List<string> Messages = new List<string>();
         internal string FocusControl;
         internal string WindowUrl;
@@ -131,6 +132,7 @@ namespace Welririx.UI.Web
             m_State.Clear();
             ControlValues.Clear();
             Attributes.Clear();
+            m_Shown.Clear();
         }
 
         /// <summary>
@@ -288,22 +290,27 @@ namespace Welririx.UI.Web
             {
                 return lsName;
             }
-            return ControlValues.Keys.Concat(Attributes.Keys).FirstOrDefault(k => k.Contains(p_sControlId)) ?? lsName;
+            return ControlValues.Keys.Concat(Attributes.Keys).Concat(m_Shown.Keys).FirstOrDefault(k => k.Contains(p_sControlId)) ?? lsName;
         }
 
         internal void SetAttribute(string p_sDecoratedName, string p_sAttribute, object p_Value)
         {
+            SetAttribute(Attributes, p_sDecoratedName, p_sAttribute, p_Value);
+        }
+
+        private static void SetAttribute(Dictionary<string, Dictionary<string, object>> p_Map, string p_sDecoratedName, string p_sAttribute, object p_Value)
+        {
             Dictionary<string, object> lAttributes;
-            if (!Attributes.TryGetValue(p_sDecoratedName, out lAttributes))
+            if (!p_Map.TryGetValue(p_sDecoratedName, out lAttributes))
             {
-                Attributes[p_sDecoratedName] = lAttributes = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                p_Map[p_sDecoratedName] = lAttributes = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             }
             lAttributes[p_sAttribute] = p_Value;
         }
 
         /// <summary>
         /// Ties the applet to the controls of the request's page and restores what earlier
-        /// requests set on them.
+        /// requests set on them; from here the attributes hold what this request's commands set.
         /// </summary>
         internal void Bind(Control p_Container, string p_sWindowUrl)
         {
@@ -314,7 +321,20 @@ namespace Welririx.UI.Web
                 WindowUrl = p_sWindowUrl;
             }
             Session.WindowUrl = WindowUrl;
-            ShowValues();
+            ShowAttributes(m_Shown);
+            ShowAttributes(Attributes);
+            foreach (KeyValuePair<string, Dictionary<string, object>> lControl in Attributes)
+            {
+                foreach (KeyValuePair<string, object> lAttribute in lControl.Value)
+                {
+                    SetAttribute(m_Shown, lControl.Key, lAttribute.Key, lAttribute.Value);
+                }
+            }
+            Attributes.Clear();
+            foreach (FieldControl lField in Fields().Where(f => ControlValues.ContainsKey(f.UniqueID)))
+            {
+                lField.ShowValue(ControlValues[lField.UniqueID]);
+            }
         }
 
         private IEnumerable<Control> ContainedControls(Control p_Parent)
@@ -345,7 +365,7 @@ namespace Welririx.UI.Web
             }
         }
 
-        private void ShowAttributes()
+        private void ShowAttributes(Dictionary<string, Dictionary<string, object>> p_Map)
         {
             if (m_Container == null)
             {
@@ -354,7 +374,7 @@ namespace Welririx.UI.Web
             foreach (WebControl lControl in ContainedControls(m_Container).OfType<WebControl>().Where(c => c.ID != null))
             {
                 Dictionary<string, object> lAttributes;
-                if (Attributes.TryGetValue(lControl.UniqueID, out lAttributes))
+                if (p_Map.TryGetValue(lControl.UniqueID, out lAttributes))
                 {
                     foreach (KeyValuePair<string, object> lAttribute in lAttributes)
                     {
@@ -370,12 +390,14 @@ namespace Welririx.UI.Web
         }
 
         /// <summary>
-        /// Puts the attributes and values on the controls before they render, and keeps what the
-        /// fields show so the next request, or the return from a child window, starts from it.
+        /// Puts this request's attributes and the values on the controls before they render, and
+        /// keeps what the fields show so the next request, or the return from a child window,
+        /// starts from it.
         /// </summary>
         internal void ShowValues()
         {
-            ShowAttributes();
+            ShowAttributes(Attributes);
+            Attributes.Clear();
             foreach (FieldControl lField in Fields())
             {
                 object lValue;
@@ -383,12 +405,12 @@ namespace Welririx.UI.Web
                 {
                     lField.ShowValue(lValue);
                 }
-                SetAttribute(lField.UniqueID, "Visible", lField.Visible);
-                SetAttribute(lField.UniqueID, "enabled", lField.Enabled);
-                SetAttribute(lField.UniqueID, "Required", lField.Required);
+                SetAttribute(m_Shown, lField.UniqueID, "Visible", lField.Visible);
+                SetAttribute(m_Shown, lField.UniqueID, "enabled", lField.Enabled);
+                SetAttribute(m_Shown, lField.UniqueID, "Required", lField.Required);
                 if (lField is DropDownBox)
                 {
-                    SetAttribute(lField.UniqueID, "Items", new List<DropDownItem>(((DropDownBox)lField).Items));
+                    SetAttribute(m_Shown, lField.UniqueID, "Items", new List<DropDownItem>(((DropDownBox)lField).Items));
                 }
             }
         }
