@@ -356,7 +356,7 @@ namespace Welririx.UI.Web.Controls
             p_Writer.Write("<table class=\"grid\" id=\"" + p_sName + "\"><tr><th></th>");
             foreach (GridColumn lColumn in lShown)
             {
-                p_Writer.Write("<th title=\"" + HttpUtility.HtmlAttributeEncode(lColumn.ToolTip) + "\">" + HttpUtility.HtmlEncode(lColumn.Header) + "</th>");
+                p_Writer.Write("<th title=\"" + HttpUtility.HtmlAttributeEncode(lColumn.ToolTip) + "\" style=\"width:" + lColumn.Width + "\">" + HttpUtility.HtmlEncode(lColumn.Header) + "</th>");
             }
             p_Writer.Write("</tr>");
             foreach (GridRow lRow in m_Rows)
