@@ -322,15 +322,7 @@ namespace Welririx.UI.Web
             }
             Session.WindowUrl = WindowUrl;
             ShowAttributes(m_Shown);
-            ShowAttributes(Attributes);
-            foreach (KeyValuePair<string, Dictionary<string, object>> lControl in Attributes)
-            {
-                foreach (KeyValuePair<string, object> lAttribute in lControl.Value)
-                {
-                    SetAttribute(m_Shown, lControl.Key, lAttribute.Key, lAttribute.Value);
-                }
-            }
-            Attributes.Clear();
+            ShowCommandedAttributes();
             foreach (FieldControl lField in Fields().Where(f => ControlValues.ContainsKey(f.UniqueID)))
             {
                 lField.ShowValue(ControlValues[lField.UniqueID]);
@@ -365,6 +357,23 @@ namespace Welririx.UI.Web
             }
         }
 
+        /// <summary>
+        /// Puts what commands set since the last time on the controls, and keeps it with what they
+        /// show.
+        /// </summary>
+        private void ShowCommandedAttributes()
+        {
+            ShowAttributes(Attributes);
+            foreach (KeyValuePair<string, Dictionary<string, object>> lControl in Attributes)
+            {
+                foreach (KeyValuePair<string, object> lAttribute in lControl.Value)
+                {
+                    SetAttribute(m_Shown, lControl.Key, lAttribute.Key, lAttribute.Value);
+                }
+            }
+            Attributes.Clear();
+        }
+
         private void ShowAttributes(Dictionary<string, Dictionary<string, object>> p_Map)
         {
             if (m_Container == null)
@@ -396,8 +405,7 @@ namespace Welririx.UI.Web
         /// </summary>
         internal void ShowValues()
         {
-            ShowAttributes(Attributes);
-            Attributes.Clear();
+            ShowCommandedAttributes();
             foreach (FieldControl lField in Fields())
             {
                 object lValue;
