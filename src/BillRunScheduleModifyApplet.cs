@@ -429,6 +429,13 @@ namespace Welririx.Billing
                 if (lrsltResult.IsSuccess && !lrsltResult.IsNoDataFound)
                 {
                     SetControlValueContaining(m_BILLTYPEEditBox, lcolBillType[0].BillType);
+                    // As after a lookup, the condition in state takes the key of the bill type shown.
+                    lrsltResult += GetBillRunStateValue(m_SVBILLRUNTASKCONDITION, out m_BillRunTaskCondition);
+                    if (lrsltResult.IsSuccess)
+                    {
+                        m_BillRunTaskCondition.BillType = lcolBillType[0].BillTypeKey;
+                        SaveStateValue(m_SVBILLRUNTASKCONDITION, m_BillRunTaskCondition);
+                    }
                 }
             }
             else

@@ -1878,6 +1878,14 @@ namespace Welririx.Billing
                         // Only the first interim bill type returned by the collection is used.
                         // When none exist, the box is left unchanged.
                         base.SetControlValueContaining(m_BILLTYPEEditBox, objBillTypes[0].BillType);
+
+                        // As after a lookup, the condition in state takes the key of the bill type shown.
+                        objResult += this.GetBillRunStateValue(m_SVBILLRUNTASKCONDITION, out m_BillRunConfig);
+                        if (objResult.IsSuccess)
+                        {
+                            m_BillRunConfig.BillType = objBillTypes[0].BillTypeKey;
+                            this.SaveStateValue(m_SVBILLRUNTASKCONDITION, m_BillRunConfig);
+                        }
                     }
                 }
                 else

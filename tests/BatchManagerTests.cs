@@ -100,6 +100,9 @@ namespace Welririx.Billing.Tests
             Browser lBrowser = new Browser().Open("/BatchManager.aspx?task=new").Press("OnClickRunType", "ddRunType", "Interim");
             Assert.Equal("INT", lBrowser.Value("ebBillType"));
             Assert.Contains("checked=\"checked\" type=\"checkbox\" name=\"task$cbPreSelected\" value=\"on\" disabled=\"disabled\"", lBrowser.Html);
+            new Browser().Open("/BatchManager.aspx?task=new").Press("OnClickRunType", "ddRunType", "Interim")
+                .Press("Save", s_arrTaskForm.Concat(new[] { "ddRunType", "Interim", "ebBillType", "INT" }).ToArray());
+            Assert.Contains("<BillType>4</BillType>", Browser.Condition("4"));
 
             lBrowser.Press("OnClickRunType", "ddRunType", "Utility");
             Assert.Null(lBrowser.Value("cbPreSelected"));

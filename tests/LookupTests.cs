@@ -25,6 +25,11 @@ namespace Welririx.Billing.Tests
             lBrowser.Press("OnClickRunType", "ddRunType", "Interim");
             Assert.True(lBrowser.Shows("ebCycle"));
             Assert.Contains("title=\"Bill Type\" /><span class=\"required\">", lBrowser.Html);
+
+            // The utility run switched to Interim is saved with the bill type the box shows.
+            new Browser().Open("/").Press("OnClickEditActionCommand", "grdPreviewSchedulerRun", "1")
+                .Press("OnClickRunType", "ddRunType", "Interim").Press("OnClickSave");
+            Assert.Contains("<BillType>4</BillType>", Browser.Condition("1"));
         }
 
         [Fact]
