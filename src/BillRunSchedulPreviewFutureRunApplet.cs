@@ -64,7 +64,7 @@ namespace Welririx.Billing
 
             if (result.IsSuccess)
             {
-                IBillRunScheduleCollection billRunSchedule = (IBillRunScheduleCollection)base.NewComponent<IBillRunScheduleCollection>(base.CurrentUser);
+                IBillRunScheduleCollection billRunSchedule = base.NewComponent<IBillRunScheduleCollection>(base.CurrentUser);
                 
                 if (billRunSchedule != null)
                 {
@@ -113,16 +113,15 @@ namespace Welririx.Billing
         /// Sets up the preview grid columns and fills it with one unsaved IBillRun per schedule;
         /// the bill runs serve only as row carriers for the Bind paths.
         /// </summary>
-        public Result InitializeToDoListGrid(Grid previewGrid, IAccessUser accessUser, System.Collections.Specialized.StringDictionary parameters)
+        public Result InitializeToDoListGrid(Grid grid, IAccessUser accessUser, System.Collections.Specialized.StringDictionary parameters)
         {
             Result result = Result.Success;
 
-            IBillRunCollection billRunCollection = (IBillRunCollection)base.NewComponent<IBillRunCollection>(base.CurrentUser);
+            IBillRunCollection billRunCollection = base.NewComponent<IBillRunCollection>(base.CurrentUser);
 
             if (billRunCollection != null)
             {
                 // configure the grid
-                Grid grid = previewGrid;
                 grid.ID = "grdPreviewSchedulerRun";
                 grid.Columns.Clear();
                 // With a refresh rate of 0 and single select, the edit action always works on
@@ -132,7 +131,6 @@ namespace Welririx.Billing
                 grid.SortColumn = "gcBillRunScheduleKey";
                 
                 // Build the grid columns
-                GridColumn column;
 
                 string gcBillRunScheduleKey = NullDefault.StringDefault;
                 result += ServerApplication.Strings.LoadLocalString(ref gcBillRunScheduleKey, this, "gcBillRunScheduleKey");
@@ -142,8 +140,7 @@ namespace Welririx.Billing
                 gcBillRunScheduleKeyColumn.DataType = DataType.Integer;
                 gcBillRunScheduleKeyColumn.HideAlways = true;
                 gcBillRunScheduleKeyColumn.Bind = "BillRun.BillRunSchedule.BillRunScheduleKey";
-                column = gcBillRunScheduleKeyColumn;
-                grid.Columns.Add(column);
+                grid.Columns.Add(gcBillRunScheduleKeyColumn);
                 grid.KeyColumn = "gcBillRunScheduleKey";
 
                 string gcScheduleDate = NullDefault.StringDefault;
@@ -155,8 +152,7 @@ namespace Welririx.Billing
                 gcScheduleDateColumn.ToolTip = gcScheduleDate;
                 gcScheduleDateColumn.Width = Unit.Pixel(120);
                 gcScheduleDateColumn.Bind = "BillRun.Schedule.TimeSchedule.NextScheduleDate";
-                column = gcScheduleDateColumn;
-                grid.Columns.Add(column);
+                grid.Columns.Add(gcScheduleDateColumn);
 
                 string gcRunType = NullDefault.StringDefault;
                 result += ServerApplication.Strings.LoadLocalString(ref gcRunType, this, "gcRunType");
@@ -166,8 +162,7 @@ namespace Welririx.Billing
                 gcRunTypeColumn.ToolTip = gcRunType;
                 gcRunTypeColumn.Width = Unit.Pixel(75);
                 gcRunTypeColumn.Bind = "BillRun.RunType";
-                column = gcRunTypeColumn;
-                grid.Columns.Add(column);
+                grid.Columns.Add(gcRunTypeColumn);
 
                 string gcBillType = NullDefault.StringDefault;
                 result += ServerApplication.Strings.LoadLocalString(ref gcBillType, this, "gcBillType");
@@ -177,8 +172,7 @@ namespace Welririx.Billing
                 gcBillTypeColumn.ToolTip = gcBillType;
                 gcBillTypeColumn.Width = Unit.Pixel(75);
                 gcBillTypeColumn.Bind = "BillRun.BillType.BillType";
-                column = gcBillTypeColumn;
-                grid.Columns.Add(column);
+                grid.Columns.Add(gcBillTypeColumn);
 
                 // The cycle column is added only for users with the Utility Billing licence, so
                 // the column count depends on the user.
@@ -192,8 +186,7 @@ namespace Welririx.Billing
                     gcBillCycleColumn.ToolTip = gcBillCycle;
                     gcBillCycleColumn.Width = Unit.Pixel(75);
                     gcBillCycleColumn.Bind = "BillRun.BillingCycle.Code";
-                    column = gcBillCycleColumn;
-                    grid.Columns.Add(column);
+                    grid.Columns.Add(gcBillCycleColumn);
                 }
 
                 string gcBillingFromDate = NullDefault.StringDefault;
@@ -205,8 +198,7 @@ namespace Welririx.Billing
                 gcBillingFromDateColumn.ToolTip = gcBillingFromDate;
                 gcBillingFromDateColumn.Width = Unit.Pixel(125);
                 gcBillingFromDateColumn.Bind = "BillRun.BillingPeriodFromDate";
-                column = gcBillingFromDateColumn;
-                grid.Columns.Add(column);
+                grid.Columns.Add(gcBillingFromDateColumn);
 
                 string gcBillingToDate = NullDefault.StringDefault;
                 result += ServerApplication.Strings.LoadLocalString(ref gcBillingToDate, this, "gcTo");
@@ -217,8 +209,7 @@ namespace Welririx.Billing
                 gcBillingToDateColumn.ToolTip = gcBillingToDate;
                 gcBillingToDateColumn.Width = Unit.Pixel(75);
                 gcBillingToDateColumn.Bind = "BillRun.BillingPeriodToDate";
-                column = gcBillingToDateColumn;
-                grid.Columns.Add(column);
+                grid.Columns.Add(gcBillingToDateColumn);
 
                 string gcBillDate = NullDefault.StringDefault;
                 result += ServerApplication.Strings.LoadLocalString(ref gcBillDate, this, "gcBillDate");
@@ -229,8 +220,7 @@ namespace Welririx.Billing
                 gcBillDateColumn.ToolTip = gcBillDate;
                 gcBillDateColumn.Width = Unit.Pixel(75);
                 gcBillDateColumn.Bind = "BillRun.BillDate";
-                column = gcBillDateColumn;
-                grid.Columns.Add(column);
+                grid.Columns.Add(gcBillDateColumn);
 
                 string gcDueDate = NullDefault.StringDefault;
                 result += ServerApplication.Strings.LoadLocalString(ref gcDueDate, this, "gcDueDate");
@@ -241,8 +231,7 @@ namespace Welririx.Billing
                 gcDueDateColumn.ToolTip = gcDueDate;
                 gcDueDateColumn.Width = Unit.Pixel(100);
                 gcDueDateColumn.Bind = "BillRun.DueDate";
-                column = gcDueDateColumn;
-                grid.Columns.Add(column);
+                grid.Columns.Add(gcDueDateColumn);
 
                 // Header and tooltip are fixed text and not loaded from the string resources like
                 // the other columns.
@@ -252,8 +241,7 @@ namespace Welririx.Billing
                 gcTaskColumn.ToolTip = "Task Name";
                 gcTaskColumn.Width = Unit.Pixel(100);
                 gcTaskColumn.Bind = "BillRun.Schedule.Task.TaskName";
-                column = gcTaskColumn;
-                grid.Columns.Add(column);
+                grid.Columns.Add(gcTaskColumn);
 
                 // Localisation failures are added to result but do not stop the grid from being
                 // filled.
@@ -365,7 +353,7 @@ namespace Welririx.Billing
 
             if (billRuns != null)
             {
-                IBillRunScheduleCollection brsCollection = (IBillRunScheduleCollection)base.NewComponent<IBillRunScheduleCollection>(base.CurrentUser);
+                IBillRunScheduleCollection brsCollection = base.NewComponent<IBillRunScheduleCollection>(base.CurrentUser);
 
                 result += brsCollection.LoadPreviewToRun();
 
@@ -373,7 +361,7 @@ namespace Welririx.Billing
                 {
                     foreach (IBillRunSchedule brs in brsCollection)
                     {
-                        IBillRun br = (IBillRun)ServerApplication.NewComponent<IBillRun>(base.CurrentUser);
+                        IBillRun br = ServerApplication.NewComponent<IBillRun>(base.CurrentUser);
 
                         // The defaults are set again on every pass so no value from the previous
                         // schedule's condition carries over into this one.
@@ -411,8 +399,8 @@ namespace Welririx.Billing
                                 }
                                 else
                                 {
-                                    ISchedule bb = brs.ScheduleKey.Task.GetRootSchedule();
-                                    br.Schedule.TimeSchedule.NextScheduleDate = bb.TimeSchedule.NextScheduleDate;
+                                    ISchedule rootSchedule = brs.ScheduleKey.Task.GetRootSchedule();
+                                    br.Schedule.TimeSchedule.NextScheduleDate = rootSchedule.TimeSchedule.NextScheduleDate;
                                 }
 
                                 // Provides the hidden key column, which becomes the selected key
@@ -486,7 +474,7 @@ namespace Welririx.Billing
         private Result SetBillRunTaskServerDetail()
         {
             Result result = Result.Success;
-            IBillRun br = (IBillRun)base.NewComponent<IBillRun>(base.CurrentUser);
+            IBillRun br = base.NewComponent<IBillRun>(base.CurrentUser);
 
             if (br != null)
             {
@@ -533,7 +521,7 @@ namespace Welririx.Billing
 
             if (billTypeKey != NullDefault.IntDefault)
             {
-                IBillType bt = (IBillType)base.NewComponent<IBillType>(base.CurrentUser);
+                IBillType bt = base.NewComponent<IBillType>(base.CurrentUser);
 
                 if (bt != null)
                 {
@@ -569,7 +557,7 @@ namespace Welririx.Billing
             {
                 GridState gridState = (GridState)controlValue;
 
-                IBillRunCollection billRunCollection = (IBillRunCollection)base.NewComponent<IBillRunCollection>(base.CurrentUser);
+                IBillRunCollection billRunCollection = base.NewComponent<IBillRunCollection>(base.CurrentUser);
 
                 if (billRunCollection != null)
                 {
