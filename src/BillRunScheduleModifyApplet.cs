@@ -272,9 +272,9 @@ namespace Welririx.Billing
 
                         if (lrsltResult.IsSuccess)
                         {
-                            // A bill type in billing family 1 is handled like a CDR run: the bill
-                            // type stops being required and the criteria controls are hidden.
-                            if (Converter.CastToInt(gsBillType.SelectedRows[0].Cells["BillType.BillingFamily"].Value) == 1)
+                            // A bill type in the CDR billing family is handled like a CDR run: the
+                            // bill type stops being required and the criteria controls are hidden.
+                            if (Converter.CastToInt(gsBillType.SelectedRows[0].Cells["BillType.BillingFamily"].Value) == (int)BillingFamily.CDR)
                             {
                                 lrsltResult += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName(m_BILLTYPEEditBox), "Required", false));
                                 lrsltResult += ShowBillRunCriteriaControls(false);
@@ -518,7 +518,7 @@ namespace Welririx.Billing
             }
             if (lrsltResult.IsSuccess)
             {
-                if (p_BillRunTaskCondition.RunType != Welririx.Core.Business.NullDefault.StringDefault)
+                if (p_BillRunTaskCondition.RunType != NullDefault.StringDefault)
                 {
                     lrsltResult += SetControlValue(m_RUNTYPEDropdownBox, p_BillRunTaskCondition.RunType);
                 
@@ -535,7 +535,7 @@ namespace Welririx.Billing
                         {
                             // The commit interval is left blank only when it equals the int
                             // default. A value of 0 is still shown.
-                            if (p_BillRunTaskCondition.CommitInterval != Welririx.Core.Business.NullDefault.IntDefault)
+                            if (p_BillRunTaskCondition.CommitInterval != NullDefault.IntDefault)
                             {
                                 lrsltResult += SetControlValue(m_COMMITINTERVALEditBox, p_BillRunTaskCondition.CommitInterval);
                             }
@@ -554,7 +554,7 @@ namespace Welririx.Billing
 
                         if (lrsltResult.IsSuccess)
                         {
-                            if (m_BillRunTaskCondition.BillingFromDate != Welririx.Core.Business.NullDefault.DateTimeDefault)
+                            if (m_BillRunTaskCondition.BillingFromDate != NullDefault.DateTimeDefault)
                             {
                                 lrsltResult += SetControlValue(m_BILLINGFROMDATEEditBox, p_BillRunTaskCondition.BillingFromDate);
                             }
@@ -563,7 +563,7 @@ namespace Welririx.Billing
 
                         if (lrsltResult.IsSuccess)
                         {
-                            if (m_BillRunTaskCondition.BillingToDate != Welririx.Core.Business.NullDefault.DateTimeDefault)
+                            if (m_BillRunTaskCondition.BillingToDate != NullDefault.DateTimeDefault)
                             {
                                 lrsltResult += SetControlValue(m_BILLINGTODATEEditBox, p_BillRunTaskCondition.BillingToDate);
                             }
@@ -581,7 +581,7 @@ namespace Welririx.Billing
                         {
                             // The route is stored as a RouteKey and shown as its RouteId. If no
                             // route matches the key, an empty ID is written to the box.
-                            if (m_BillRunTaskCondition.MeterReadingRoute != Welririx.Core.Business.NullDefault.IntDefault)
+                            if (m_BillRunTaskCondition.MeterReadingRoute != NullDefault.IntDefault)
                             {
                                 string lstrAddressRoute = NullDefault.StringDefault;
                                 lrsltResult += GetRouteID(m_BillRunTaskCondition.MeterReadingRoute, out lstrAddressRoute);
@@ -1119,16 +1119,14 @@ namespace Welririx.Billing
         private Result SerializeAndUpdateTask()
         {
             Result lrsltResult = Result.Success;
-            XmlSerializer lxsDCON = new XmlSerializer(typeof(BillRunTaskCondition));
+            XmlSerializer lxsTaskCondition = new XmlSerializer(typeof(BillRunTaskCondition));
 
             StringBuilder lsb = new StringBuilder();
             StringWriter lsw = new StringWriter(lsb);
 
-            object lobj = m_BillRunTaskCondition;
-
-            if (lrsltResult.IsSuccess && lobj != null)
+            if (lrsltResult.IsSuccess && m_BillRunTaskCondition != null)
             {
-                lxsDCON.Serialize(lsw, lobj);
+                lxsTaskCondition.Serialize(lsw, m_BillRunTaskCondition);
 
                 lrsltResult += UpdateTaskCondition(lsb);
             }
