@@ -16,7 +16,7 @@ using Welririx.MeterManagement.Water;
 
 namespace Welririx.Billing
 {
-	public class CreateBillRunScheduleTaskManagerApplet:Welririx.UI.Web.ContainedVisualApplet, Welririx.Core.BatchProcessing.ICalendarBasedTaskApplet, Welririx.Core.BatchProcessing.ITaskApplet {
+	public class CreateBillRunScheduleTaskManagerApplet:ContainedVisualApplet, ICalendarBasedTaskApplet, ITaskApplet {
 
 		#region Constructors
 
@@ -200,12 +200,11 @@ namespace Welririx.Billing
 					StringWriter sw = new StringWriter(taskXml);
 					Result objResult = Result.Success;
 					objResult = this.GetBillRunStateValue(m_SVBILLRUNTASKCONDITION, out m_BillRunConfig);
-					object billRunConfig = m_BillRunConfig;
 					// The condition is serialized only when one is in state. Otherwise an empty
 					// string is returned, which the setter treats as "keep the current condition".
-					if (objResult.IsSuccess && billRunConfig != null)
+					if (objResult.IsSuccess && m_BillRunConfig != null)
 					{
-						taskSerializer.Serialize(sw, billRunConfig);
+						taskSerializer.Serialize(sw, m_BillRunConfig);
 					}
 			        return taskXml.ToString();
 				}
@@ -480,12 +479,12 @@ namespace Welririx.Billing
                     if (bill_run_type == BillRunType.Interim)
                     {
                         objResult += CallChildApplet(m_BILLTYPEPOPUPAPPLETMoniker, new EventDelegate(
-                            OnBillTypePopupClose), new object[] { sBillType, sRunType });
+                            OnBillTypePopupClose), sBillType, sRunType);
                     }
                     else
                     {
                         objResult += CallChildApplet(m_BILLTYPEPOPUPAPPLETMoniker, new EventDelegate(
-                            OnBillTypePopupClose), new object[] { sBillType });
+                            OnBillTypePopupClose), sBillType);
                     }
                 }
 
@@ -503,7 +502,7 @@ namespace Welririx.Billing
                 if (objRouteID != null)
                 {
                     objResult = CallChildApplet(m_ROUTEPOPUPAPPLETMoniker, new EventDelegate(OnRoutePopupClose), 
-                        new object[]{ Converter.CastToString(objRouteID) });
+                        Converter.CastToString(objRouteID));
                 }
                 else
                 {
@@ -617,7 +616,7 @@ namespace Welririx.Billing
                 m_BillRunConfig.BillingCycle = "****";
                 m_BillRunConfig.BillingFromDate = NullDefault.DateTimeDefault;
                 m_BillRunConfig.BillingToDate = NullDefault.DateTimeDefault;
-            } //ClearBillRunConfig
+            } //ClearBillRunConfigCriteriaValues
 
             // Clears values in Bill Run Criteria controls
             private Result ClearBillRunCriteriaControlValues()
@@ -724,7 +723,7 @@ namespace Welririx.Billing
             {
                 Result objResult = Result.Success;
 
-                BillRunTaskCondition objStateValue = default(BillRunTaskCondition);
+                BillRunTaskCondition objStateValue = null;
 
                 object objStateValueType = this.GetStateValue(p_sValueType);
 
@@ -788,7 +787,7 @@ namespace Welririx.Billing
                 }
 
                 return objResult;
-            } //GetBillRunTaskServerDetail
+            } //SetBillRunTaskServerDetail
 
             // Gets the bill type from a key
             private Result GetBillType(int p_iBillTypeKey, out String p_sBillType)
@@ -1414,12 +1413,12 @@ namespace Welririx.Billing
                             else
                             {
                                 // Set the bill run critereas
-                                if (!(m_BillRunConfig.BillingFromDate == NullDefault.DateTimeDefault))
+                                if (m_BillRunConfig.BillingFromDate != NullDefault.DateTimeDefault)
                                 {
                                     objResult += SetControlValue(m_BILLINGFROMDATEEditBox, m_BillRunConfig.BillingFromDate);
                                 }
 
-                                if (objResult.IsSuccess && !(m_BillRunConfig.BillingToDate == NullDefault.DateTimeDefault))
+                                if (objResult.IsSuccess && m_BillRunConfig.BillingToDate != NullDefault.DateTimeDefault)
                                 {
                                     objResult += SetControlValue(m_BILLINGTODATEEditBox, m_BillRunConfig.BillingToDate);
                                 }
@@ -1546,7 +1545,7 @@ namespace Welririx.Billing
                 return objResult;
             } //SetPreviewPriorToRun
 
-            private Result HideShowControls(IEnumerable<string> controls, bool disableControl)
+            private Result HideShowControls(IEnumerable<string> controls, bool showControls)
             {
                 Result objResult = Result.Success;
 
@@ -1555,9 +1554,9 @@ namespace Welririx.Billing
                     // The same flag drives both "enabled" and "Visible". Passing false both
                     // disables and hides each listed control, and true shows and enables it.
                     objResult += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName(sControlId),
-                                                                                "enabled", disableControl));
+                                                                                "enabled", showControls));
                     objResult += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName(sControlId),
-                                                                                "Visible", disableControl));
+                                                                                "Visible", showControls));
                 }
 
                 return objResult;
@@ -1573,7 +1572,7 @@ namespace Welririx.Billing
 
                 // The label changes because typed criteria and pre-selected accounts then combine
                 // ("Include") instead of the pre-selected list standing alone ("Use").
-                if (objResult.IsSuccess && bAccountInputsEntered != false)
+                if (objResult.IsSuccess && bAccountInputsEntered)
                 {
                     objResult += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName(m_PRESELECTEDACCOUNTSCheckBox), "text", "Include Pre-selected Accounts"));
                 }
@@ -1667,7 +1666,7 @@ namespace Welririx.Billing
                 {
                     // The returned result carries the applet's numeric error code (100 to 600
                     // below) as a user error, replacing the load result.
-                    objResult = new Result((long)p_iErrorCode, ResultSeverity.UserError, p_sMessageId);
+                    objResult = new Result(p_iErrorCode, ResultSeverity.UserError, p_sMessageId);
                 }
 
                 return objResult;
@@ -1754,7 +1753,7 @@ namespace Welririx.Billing
                 Result objResult = Result.Success;
                 // 1 is the "no route" key returned when the box is empty. Callers store it in
                 // MeterReadingRoute, and GetRouteId skips any key that is not above 1.
-                int iAddressRouteID = 1;
+                int iAddressRouteKey = 1;
                 
                 if (p_sControlValue.Trim() != NullDefault.StringDefault)
                 {
@@ -1772,7 +1771,7 @@ namespace Welririx.Billing
                             }
                             else
                             {
-                                iAddressRouteID = address_route.RouteKey;
+                                iAddressRouteKey = address_route.RouteKey;
                             }
                         }
                         else
@@ -1789,7 +1788,7 @@ namespace Welririx.Billing
                     }
                 }
 
-                p_iAddressRouteKey = iAddressRouteID;
+                p_iAddressRouteKey = iAddressRouteKey;
                 
                 return objResult;
             } //ValidateAddressRoute
